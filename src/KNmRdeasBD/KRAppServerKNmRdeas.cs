@@ -313,13 +313,13 @@ namespace KNmRdeasBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0 ;
+                return 1;
             }
             catch (System.TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {

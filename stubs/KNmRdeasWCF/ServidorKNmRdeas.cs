@@ -1,6 +1,6 @@
 // Stand-in for the Kactus application server, which can't be had here: it serves the library's
 // contract IKNmRdeasWCF plainly, with these conventions.
-// - net.tcp://localhost:PORT/KNmRdeasWCF, NetTcpBinding with SecurityMode.None, one instance per session.
+// - net.tcp://localhost:PORT/KNmRdeasWCF, NetTcpBinding with SecurityMode.Transport, one instance per session.
 //   Mono carries a fault's message to the client only with IncludeExceptionDetailInFaults.
 // - One in-memory SQLite database per company, kept for the life of the process and shared by all
 //   sessions; a session starts in company "" and AsignaEmpresa({code}) moves it to that company.
@@ -36,7 +36,7 @@ namespace KNmRdeasWCF
             foreach (string par in usuarios)
                 claves[par.Substring(0, par.IndexOf('='))] = par.Substring(par.IndexOf('=') + 1);
             ServiceHost host = new ServiceHost(typeof(ServidorKNmRdeas));
-            host.AddServiceEndpoint(typeof(IKNmRdeasWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + puerto + "/KNmRdeasWCF");
+            host.AddServiceEndpoint(typeof(IKNmRdeasWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + puerto + "/KNmRdeasWCF");
             host.Open();
             return host;
         }

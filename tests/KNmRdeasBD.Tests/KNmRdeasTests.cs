@@ -3,6 +3,8 @@ namespace KNmRdeasBD.Tests
     using System;
     using System.Data;
     using System.IO;
+    using System.Net;
+    using System.Net.Sockets;
     using System.Runtime.InteropServices;
     using System.ServiceModel;
     using KNmRdeasWCF;
@@ -177,6 +179,14 @@ namespace KNmRdeasBD.Tests
             {
                 Reiniciar("ana=clave");
             }
+            TcpListener cortador = new TcpListener(IPAddress.Loopback, 0);
+            cortador.Start();
+            cortador.BeginAcceptSocket(r => cortador.EndAcceptSocket(r).Close(), null);
+            KNmRdeas caido = new KNmRdeas();
+            caido.Set_Appserver("localhost", ((IPEndPoint)cortador.LocalEndpoint).Port.ToString());
+            object datos;
+            string error;
+            Assert.Equal(1, caido.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
         }
     }
 }

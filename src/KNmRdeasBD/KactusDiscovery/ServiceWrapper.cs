@@ -11,7 +11,7 @@ namespace KactusDiscovery
         public ServiceWrapper(string valueA, string valueB)
         {
             EndpointAddress direccion = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name.Substring(1));
-            this.Channel = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), direccion).CreateChannel();
+            this.Channel = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), direccion).CreateChannel();
         }
     }
 }
