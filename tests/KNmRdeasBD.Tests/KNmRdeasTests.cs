@@ -181,7 +181,7 @@ namespace KNmRdeasBD.Tests
             }
             TcpListener cortador = new TcpListener(IPAddress.Loopback, 0);
             cortador.Start();
-            cortador.BeginAcceptSocket(r => cortador.EndAcceptSocket(r).Close(), null);
+            cortador.BeginAcceptSocket(r => cortador.EndAcceptSocket(r).Shutdown(SocketShutdown.Send), null);
             KNmRdeas caido = new KNmRdeas();
             caido.Set_Appserver("localhost", ((IPEndPoint)cortador.LocalEndpoint).Port.ToString());
             object datos;
