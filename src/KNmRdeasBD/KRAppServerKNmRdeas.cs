@@ -59,7 +59,6 @@ namespace KNmRdeasBD
             object lObj;
 
             #region Manejo de sesion caida por tiempo de sesión extendido, auto login
-            lObj = null;
             try
             {
                 lObj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out  ErrorCount, ref OwnerData);
@@ -75,7 +74,6 @@ namespace KNmRdeasBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                lObj = null;
                 lObj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if ((lObj == null))
                     return System.DBNull.Value;
@@ -85,7 +83,6 @@ namespace KNmRdeasBD
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                lObj = null;
                 lObj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if ((lObj == null))
                     return System.DBNull.Value;
@@ -117,7 +114,6 @@ namespace KNmRdeasBD
                 lobj_Filtro = new object[1];
                 lobj_Filtro[0] = Params;
             }
-            lobj_Out = null;
             try
             {
                 lobj_Out = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lobj_Filtro, ref OwnerData);
@@ -131,7 +127,6 @@ namespace KNmRdeasBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                lobj_Out = null;
                 lobj_Out = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lobj_Filtro, ref OwnerData);
                 Params = "";
                 return lobj_Out;
@@ -139,7 +134,6 @@ namespace KNmRdeasBD
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                lobj_Out = null;
                 lobj_Out = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lobj_Filtro, ref OwnerData);
                 Params = "";
                 return lobj_Out;
